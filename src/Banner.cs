@@ -7,13 +7,14 @@ using UnityEngine.UI;
 /// </summary>
 public class Banner : MonoBehaviour {
 
+	public string marketURL;			// Store page that the banner advertises, set in the scene
 
 	public void GoToMarket() {
-		
+		Application.OpenURL(marketURL);
 	}
 
 	
 	public void CloseBunner() {
-		
+		gameObject.SetActive(false);
 	}
 }

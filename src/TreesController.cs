@@ -82,7 +82,7 @@ public class TreesController : MonoBehaviour
             if (chunks[x, z] != null)
             {
                 StonesPRMS stone = new StonesPRMS();
-                stone.id = int.Parse(allStones[i].name.Substring(5));
+                stone.id = int.Parse(allStones[i].name.Substring(6));
                 stone.position = allStones[i].position;
                 stone.rotation = allStones[i].rotation;
                 chunks[x, z].stonesValues.Add(stone);

@@ -200,7 +200,9 @@ namespace Survival
 						}
 						else if (data.animalCount > currentMaxCount)
 						{
-							if (data.animalInstances[index] != null && !data.animalInstances[index].IsDead)
+							// Only a shown animal is hidden and counted off; one already hidden stays
+							// out of the count.
+							if (data.animalInstances[index] != null && data.animalInstances[index].gameObject.activeSelf && !data.animalInstances[index].IsDead)
 							{
 								data.animalInstances[index].gameObject.SetActive(false);
 								data.animalCount--;

@@ -372,9 +372,7 @@ namespace Survival
 			if (floor != null)
 			{
 				Vector3 localPoint = floor.transform.InverseTransformPoint(hit.point);
-				// This condition can never be true, since no y is both below -0.8 and above 0.2,
-				// so the height range is never enforced.
-				if (localPoint.y < -0.8f && localPoint.y > 0.2f)
+				if (localPoint.y < -0.8f || localPoint.y > 0.2f)
 				{
 					return false;
 				}
@@ -625,9 +623,7 @@ namespace Survival
 			if (garden != null)
 			{
 				Vector3 localPoint = garden.transform.InverseTransformPoint(hit.point);
-				// This condition can never be true, so the height range is never enforced,
-				// matching the floor case.
-				if (localPoint.y < -0.6f && localPoint.y > 0.2f)
+				if (localPoint.y < -0.6f || localPoint.y > 0.2f)
 				{
 					return false;
 				}
@@ -773,11 +769,11 @@ namespace Survival
 				if (_building.gameObject == building) continue;
 				
 				Vector3 localpoint = building.transform.InverseTransformPoint(_building.transform.position);
-				// Anything whose centre lies within ±1.5 in x and z of the floor counts as
-				// standing on it. The z < 5 and z > -1 bounds narrow this to -1 < z < 1.5.
+				// Anything whose centre lies within ±1.5 in x and z of the floor, and between 1
+				// below and 5 above it, counts as standing on it.
 				// Matching pieces are removed through DestroyBuilding, so any floor among them
 				// removes what stands on it as well.
-				bool ok = (Mathf.Abs(localpoint.x) < 1.5f && Mathf.Abs(localpoint.z) < 1.5f && localpoint.z < 5f && localpoint.z > -1.0f);
+				bool ok = (Mathf.Abs(localpoint.x) < 1.5f && Mathf.Abs(localpoint.z) < 1.5f && localpoint.y < 5f && localpoint.y > -1.0f);
 				if (ok)
 				{
 					DestroyBuilding(_building.gameObject);

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace Survival
+{
+	public class Garden : MonoBehaviour
+	{
+		public enum PlantType {Pumpkin};
+
+		public PlantType Type { get; set; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace Survival
+{
+	public static class Items
+	{
+		public enum ItemType {Bonfire, Floor, Wall, Window, Door, Roof, PumpkinGarden};
+	}
+}
