@@ -99,7 +99,7 @@ namespace UnityEngine
                 {
                     object value = f.GetValue(from);
                     if (value is Object o && map.TryGetValue(o, out Object counterpart)) value = counterpart;
-                    else if (value is Object[] array && value.GetType().GetElementType() != typeof(Object))
+                    else if (value is Object[] array)
                     {
                         var remapped = (Object[])Array.CreateInstance(value.GetType().GetElementType(), array.Length);
                         for (int i = 0; i < array.Length; i++)
