@@ -12,12 +12,11 @@ Building building = scene.building;
 Inventory inventory = scene.player.inventory;
 
 Console.WriteLine("== Building pieces ==");
-BoxCollider[] Pieces() => UnityEngine.Object.FindObjectsOfType<BoxCollider>().Where(c => c.gameObject.layer == SurvivalScene.BuildingsLayer).ToArray();
 
 void Try(string what, B type, Vector3 spot)
 {
     var item = (Items.ItemType)(int)type;
-    int items = inventory.GetPluralItemCount(item), pieces = Pieces().Length;
+    int items = inventory.GetPluralItemCount(item), pieces = SurvivalScene.Pieces().Length;
     scene.StartBuilding(type);
     scene.Touch(spot);
     TempBuildingItem preview = UnityEngine.Object.FindObjectsOfType<TempBuildingItem>()[0];
@@ -26,7 +25,7 @@ void Try(string what, B type, Vector3 spot)
     Console.WriteLine($"{what}: preview {(green ? "green" : "red")} at {preview.transform.position}, OK button {(shown ? "shown" : "hidden")}");
     scene.game.buildingOKButton.onClick.Invoke();
     Host.RunFrames(1);
-    BoxCollider[] now = Pieces();
+    BoxCollider[] now = SurvivalScene.Pieces();
     if (now.Length > pieces)
         Console.WriteLine($"  OK: {now[^1].gameObject.tag} placed at {now[^1].transform.position}; {item} items {items} -> {inventory.GetPluralItemCount(item)}; state {scene.game.state}");
     else
@@ -63,7 +62,7 @@ Host.RunFrames(1);
 Console.WriteLine($"  after: {UnityEngine.Object.FindObjectsOfType<TempBuildingItem>().Length} previews, OK button shown {scene.game.buildingOKButton.gameObject.activeSelf}, state {scene.game.state}");
 scene.game.OnStopBuildingButton();
 
-string Counts() => $"floors {building.floors.Count}, walls {building.walls.Count}, windows {building.windows.Count}, doors {building.doors.Count}, roofs {building.roofs.Count}, bonfires {building.bonfires.Count}, gardens {building.gardens.Count}; {Pieces().Length} pieces";
+string Counts() => $"floors {building.floors.Count}, walls {building.walls.Count}, windows {building.windows.Count}, doors {building.doors.Count}, roofs {building.roofs.Count}, bonfires {building.bonfires.Count}, gardens {building.gardens.Count}; {SurvivalScene.Pieces().Length} pieces";
 Console.WriteLine($"Before destroying the first floor: {Counts()}");
 building.DestroyBuilding(floor.gameObject);
 Host.RunFrames(1);
@@ -114,13 +113,8 @@ void Trees(string where)
     for (int i = 0; i < scene.trees.stonesParent.childCount; i++)
         Console.WriteLine($"  {scene.trees.stonesParent.GetChild(i).name}: {scene.trees.stonesParent.GetChild(i).childCount} stones");
 }
-void Walk(float x, float z)
-{
-    scene.player.transform.position = new Vector3(x, 0, z);
-    Host.RunFrames(1);
-}
 Trees("At the start");
-Walk(-300, -100);
+scene.Walk(-300, -100);
 Trees("Walked one chunk along -x");
 Transform Child(Transform parent, string name)
 {
@@ -133,9 +127,9 @@ string felledName = felled.name;
 scene.trees.RemoveTree(felled);
 Host.RunFrames(1);
 Console.WriteLine($"{felledName} felled: TreeChunk_1_0 holds {chunk.childCount} trees");
-Walk(-900, -100);
+scene.Walk(-900, -100);
 Trees("Walked two chunks farther");
-Walk(-300, -100);
+scene.Walk(-300, -100);
 chunk = Child(scene.trees.transform, "TreeChunk_1_0");
 Console.WriteLine($"Walked back: TreeChunk_1_0 rebuilt with {chunk.childCount} trees, {felledName} among them: {Child(chunk, felledName) != null}");
 

@@ -2,6 +2,7 @@
 // player's hands. The example and the tests both start from here.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Survival;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,7 +24,7 @@ public class SurvivalScene
     public Button marketButton, closeButton;
 
     // Each piece's box: centre and size in its own frame (see Survival.Buildings).
-    static readonly (string name, Vector3 center, Vector3 size)[] Pieces =
+    static readonly (string name, Vector3 center, Vector3 size)[] PieceBoxes =
     {
         ("Bonfire", new Vector3(0, 0.25f, 0), new Vector3(0.8f, 0.5f, 0.8f)),
         ("Floor", new Vector3(0, -0.1f, 0), new Vector3(3, 0.2f, 3)),
@@ -83,7 +84,7 @@ public class SurvivalScene
 
     static void RegisterBuildingPrefabs()
     {
-        foreach (var piece in Pieces)
+        foreach (var piece in PieceBoxes)
         {
             GameObject prefab = Host.Prefab(piece.name, typeof(BoxCollider));
             prefab.tag = piece.name;
@@ -206,6 +207,15 @@ public class SurvivalScene
         Host.RunFrames(1);
         Host.SetTouches();
     }
+
+    public void Walk(float x, float z)
+    {
+        player.transform.position = new Vector3(x, 0, z);
+        Host.RunFrames(1);
+    }
+
+    // The building pieces in the scene, oldest first.
+    public static BoxCollider[] Pieces() => UnityEngine.Object.FindObjectsOfType<BoxCollider>().Where(c => c.gameObject.layer == BuildingsLayer).ToArray();
 
     public void StartBuilding(Buildings.BuildingType type)
     {

@@ -13,7 +13,6 @@ public class BuildingTests
 
     public BuildingTests() => Host.RunFrames(1);
 
-    int Pieces() => Object.FindObjectsOfType<BoxCollider>().Count(c => c.gameObject.layer == SurvivalScene.BuildingsLayer);
     bool OKShown => scene.game.buildingOKButton.gameObject.activeSelf;
     static Color Tint(TempBuildingItem preview) => preview.renderers[0].materials[0].GetColor("_TintColor");
 
@@ -93,7 +92,7 @@ public class BuildingTests
     {
         void AssertRefused(B type, Vector3 spot)
         {
-            int pieces = Pieces();
+            int pieces = SurvivalScene.Pieces().Length;
             scene.StartBuilding(type);
             scene.Touch(spot);
             Assert.False(OKShown, $"{type} at {spot}");
@@ -101,7 +100,7 @@ public class BuildingTests
             scene.game.buildingOKButton.onClick.Invoke();
             scene.game.buildingCancelButton.onClick.Invoke();
             Host.RunFrames(1);
-            Assert.Equal(pieces, Pieces());
+            Assert.Equal(pieces, SurvivalScene.Pieces().Length);
         }
         var ramp = new GameObject("Ramp", typeof(BoxCollider)) { layer = SurvivalScene.TerrainLayer };
         ramp.GetComponent<BoxCollider>().size = new Vector3(20, 1, 20);
@@ -144,7 +143,7 @@ public class BuildingTests
         Assert.Equal(new[] { neighbour }, scene.building.floors);
         Assert.Empty(scene.building.bonfires);
         Assert.Empty(scene.building.roofs);
-        Assert.Equal(2, Pieces());
+        Assert.Equal(2, SurvivalScene.Pieces().Length);
     }
 
     [Fact]
@@ -155,6 +154,6 @@ public class BuildingTests
         Assert.Single(scene.building.bonfires);
         Host.RunFrames(20);
         Assert.Empty(scene.building.bonfires);
-        Assert.Equal(0, Pieces());
+        Assert.Equal(0, SurvivalScene.Pieces().Length);
     }
 }

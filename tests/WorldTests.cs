@@ -21,12 +21,6 @@ public class WorldTests
 
     Transform Child(Transform parent, string name) => Enumerable.Range(0, parent.childCount).Select(parent.GetChild).FirstOrDefault(t => t.name == name);
 
-    void Walk(float x, float z)
-    {
-        scene.player.transform.position = new Vector3(x, 0, z);
-        Host.RunFrames(1);
-    }
-
     [Fact]
     public void TreesAreStreamedNearAndFarAroundThePlayerAndFelledOnesStayGone()
     {
@@ -37,17 +31,17 @@ public class WorldTests
         Assert.Equal(1, Child(scene.trees.stonesParent, "StoneChunk_1_1").childCount);
         Assert.Equal(24, Child(root, "TreeChunkGroup_1_0").GetComponent<MeshFilter>().mesh.vertices.Length);
 
-        Walk(-300, -100);
+        scene.Walk(-300, -100);
         Assert.Equal(3, Child(root, "TreeChunk_2_0").childCount);
         Assert.Equal(12, Child(root, "TreeChunkGroup_1_0").GetComponent<MeshFilter>().mesh.vertices.Length);
 
         GameObject felled = Child(root, "TreeChunk_1_0").GetChild(0).gameObject;
         string name = felled.name;
         scene.trees.RemoveTree(felled);
-        Walk(-900, -100);
+        scene.Walk(-900, -100);
         Assert.Null(Child(root, "TreeChunk_1_0"));
         Assert.Equal(22, Child(root, "TreeChunkGroup_0_0").GetComponent<MeshFilter>().mesh.vertices.Length);
-        Walk(-300, -100);
+        scene.Walk(-300, -100);
         Transform chunk = Child(root, "TreeChunk_1_0");
         Assert.Equal(2, chunk.childCount);
         Assert.Null(Child(chunk, name));
