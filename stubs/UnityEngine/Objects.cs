@@ -39,7 +39,6 @@ namespace UnityEngine
             return found.ToArray();
         }
 
-        public static Object Instantiate(Object original) => Instantiate<Object>(original);
 
         public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null);
 
