@@ -180,6 +180,7 @@ public class TreesController : MonoBehaviour
                         }
                         if (treesChunkGroop[_i, _j].parent != null)
                         {
+                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
                             Destroy(treesChunkGroop[_i, _j].parent.gameObject);
                         }
                         treesChunkGroop[_i, _j].state = TreesChunk.TreesChunkState.Near;
@@ -261,6 +262,7 @@ public class TreesController : MonoBehaviour
                         // because the ring of near chunks moves with the player.
                         if (treesChunkGroop[_i, _j].parent != null)
                         {
+                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
                             Destroy(treesChunkGroop[_i, _j].parent.gameObject);
                         }
                         treesChunkGroop[_i, _j].parent = new GameObject("TreeChunkGroup_" + _i + "_" + _j).transform;
@@ -269,8 +271,8 @@ public class TreesController : MonoBehaviour
                         // is destroyed once the combine is done.
                         GameObject tree = GameObject.Instantiate(treeFarPref);
                         CombineInstance[] combine = new CombineInstance[xxx];
-                        Material material = tree.GetComponent<MeshRenderer>().material;
-                        Mesh mesh = tree.GetComponent<MeshFilter>().mesh;
+                        Material material = tree.GetComponent<MeshRenderer>().sharedMaterial;
+                        Mesh mesh = tree.GetComponent<MeshFilter>().sharedMesh;
                         int xx2 = 0;
                         for (int i = 0; i < 2; i++)
                         {
@@ -306,6 +308,7 @@ public class TreesController : MonoBehaviour
                     {
                         if (treesChunkGroop[_i, _j].parent != null)
                         {
+                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
                             Destroy(treesChunkGroop[_i, _j].parent.gameObject);
                         }
                     }
@@ -338,14 +341,15 @@ public class TreesController : MonoBehaviour
                         }
                         if (treesChunkGroop[_i, _j].parent != null)
                         {
+                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
                             Destroy(treesChunkGroop[_i, _j].parent.gameObject);
                         }
                         treesChunkGroop[_i, _j].parent = new GameObject("TreeChunkGroup_" + _i + "_" + _j).transform;
                         treesChunkGroop[_i, _j].parent.parent = transform;
                         GameObject tree = GameObject.Instantiate(treeFarPref);
                         CombineInstance[] combine = new CombineInstance[xx2];
-                        Material material = tree.GetComponent<MeshRenderer>().material;
-                        Mesh mesh = tree.GetComponent<MeshFilter>().mesh;
+                        Material material = tree.GetComponent<MeshRenderer>().sharedMaterial;
+                        Mesh mesh = tree.GetComponent<MeshFilter>().sharedMesh;
                         int xxx = 0;
                         for (int i = 0; i < 2; i++)
                         {

@@ -55,5 +55,7 @@ public class AnimalTests
         scene.player.transform.position = new Vector3(-100, 0, -100);
         Host.RunFrames(3);
         Assert.True(raptor == null);
+        Host.RunFrames(3);
+        Assert.Equal(3, Object.FindObjectsOfType<Animal>().Count(a => a.name.StartsWith("Raptor")));
     }
 }

@@ -144,6 +144,13 @@ public class BuildingTests
         Assert.Empty(scene.building.bonfires);
         Assert.Empty(scene.building.roofs);
         Assert.Equal(2, SurvivalScene.Pieces().Length);
+
+        GameObject stacked = (GameObject)Object.Instantiate(Resources.Load<GameObject>("Buildings/Floor"), neighbour.position + Vector3.up * 0.5f, neighbour.rotation);
+        scene.building.floors.Add(stacked.transform);
+        scene.building.DestroyBuilding(neighbour.gameObject);
+        Host.RunFrames(1);
+        Assert.Empty(scene.building.floors);
+        Assert.Single(SurvivalScene.Pieces());
     }
 
     [Fact]

@@ -30,21 +30,31 @@ public class WorldTests
         Assert.Equal(3, Child(root, "TreeChunk_1_1").childCount);
         Assert.Equal(1, Child(scene.trees.stonesParent, "StoneChunk_1_1").childCount);
         Assert.Equal(24, Child(root, "TreeChunkGroup_1_0").GetComponent<MeshFilter>().mesh.vertices.Length);
+        // A group's mesh that is rebuilt or torn down goes with it.
+        Mesh[] GroupMeshes() => root.GetComponentsInChildren<MeshFilter>().Select(filter => filter.sharedMesh).ToArray();
+        void Walk(float x, float z)
+        {
+            Mesh[] meshes = GroupMeshes();
+            scene.Walk(x, z);
+            Assert.All(meshes.Except(GroupMeshes()), mesh => Assert.True(mesh == null));
+        }
 
-        scene.Walk(-300, -100);
+        Walk(-300, -100);
         Assert.Equal(3, Child(root, "TreeChunk_2_0").childCount);
         Assert.Equal(12, Child(root, "TreeChunkGroup_1_0").GetComponent<MeshFilter>().mesh.vertices.Length);
 
         GameObject felled = Child(root, "TreeChunk_1_0").GetChild(0).gameObject;
         string name = felled.name;
         scene.trees.RemoveTree(felled);
-        scene.Walk(-900, -100);
+        Walk(-900, -100);
         Assert.Null(Child(root, "TreeChunk_1_0"));
         Assert.Equal(22, Child(root, "TreeChunkGroup_0_0").GetComponent<MeshFilter>().mesh.vertices.Length);
-        scene.Walk(-300, -100);
+        Walk(-300, -100);
         Transform chunk = Child(root, "TreeChunk_1_0");
         Assert.Equal(2, chunk.childCount);
         Assert.Null(Child(chunk, name));
+        Walk(-300, -900);
+        Walk(-300, -300);
     }
 
     [Fact]

@@ -81,8 +81,7 @@ namespace Survival
 			wolfsPoints = wolfsPointsParent.GetComponentsInChildren<Transform>();
 			raptorsPoints = raptorsPointsParent.GetComponentsInChildren<Transform>();
 			
-			// The minimum starts at the point count and only goes down, as the curve falls or dead
-			// animals are cleared.
+			// The minimum starts at the point count and only goes down, as the curve falls.
 			minGoatsCount = goatsPoints.Length;
 			minBoarsCount = boarsPoints.Length;
 			minBearsCount = bearsPoints.Length;
@@ -125,7 +124,7 @@ namespace Survival
 			bearsData.minAnimalCount = minBearsCount;
 
 			wolfsData = new AnimalData();
-			wolfsData.type = AnimalType.Bear;
+			wolfsData.type = AnimalType.Wolf;
 			wolfsData.animalPrefab = wolfPrefab;
 			wolfsData.animalTiming = wolfsTiming;
 			wolfsData.animalPoints = wolfsPoints;
@@ -218,7 +217,7 @@ namespace Survival
 						{
 							if (data.animalInstances[index].gameObject.activeSelf)
 							{
-								data.minAnimalCount--;
+								data.animalCount--;
 							}
 							
 							Destroy(data.animalInstances[index].gameObject);

@@ -760,7 +760,9 @@ namespace Survival
 		
 		private void DestroyFloor(GameObject building)
 		{     
-			floors.Remove(building.transform);
+			// A floor already being destroyed is left to that call, so two floors that stand on
+			// each other do not destroy each other without end.
+			if (!floors.Remove(building.transform)) return;
 			// Every building collider within 6 units is tested against the floor's own local
 			// frame.
 			Collider[] buildings = Physics.OverlapSphere(building.transform.position, 6f, 1 << buildingsLayer);

@@ -11,7 +11,8 @@ namespace UnityEngine
     {
         string objectName;
         public virtual string name { get => objectName; set => objectName = value; }
-        internal virtual bool Alive => true;
+        internal bool released;
+        internal virtual bool Alive => !released;
 
         // As in Unity, a destroyed object compares equal to null.
         public static bool operator ==(Object a, Object b)
@@ -21,10 +22,12 @@ namespace UnityEngine
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        // Takes effect at the end of the frame, children included.
+        // A game object goes at the end of the frame, children included; an asset such as a mesh
+        // goes at once.
         public static void Destroy(Object obj)
         {
             if (obj is GameObject go) Host.pendingDestroy.Add(go);
+            else obj.released = true;
         }
 
         // The components of type T on the active objects of the scene.

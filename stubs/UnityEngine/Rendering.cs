@@ -22,6 +22,7 @@ namespace UnityEngine
     {
         public Material[] materials = new Material[0];
         public Material material { get => materials.Length > 0 ? materials[0] : null; set => materials = new[] { value }; }
+        public Material sharedMaterial { get => material; set => material = value; }
 
         // A copied renderer gets its own copies of its materials.
         internal override void OnCopied()
