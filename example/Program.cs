@@ -116,12 +116,7 @@ void Trees(string where)
 Trees("At the start");
 scene.Walk(-300, -100);
 Trees("Walked one chunk along -x");
-Transform Child(Transform parent, string name)
-{
-    for (int i = 0; i < parent.childCount; i++) if (parent.GetChild(i).name == name) return parent.GetChild(i);
-    return null;
-}
-Transform chunk = Child(scene.trees.transform, "TreeChunk_1_0");
+Transform chunk = SurvivalScene.Child(scene.trees.transform, "TreeChunk_1_0");
 GameObject felled = chunk.GetChild(0).gameObject;
 string felledName = felled.name;
 scene.trees.RemoveTree(felled);
@@ -130,8 +125,8 @@ Console.WriteLine($"{felledName} felled: TreeChunk_1_0 holds {chunk.childCount} 
 scene.Walk(-900, -100);
 Trees("Walked two chunks farther");
 scene.Walk(-300, -100);
-chunk = Child(scene.trees.transform, "TreeChunk_1_0");
-Console.WriteLine($"Walked back: TreeChunk_1_0 rebuilt with {chunk.childCount} trees, {felledName} among them: {Child(chunk, felledName) != null}");
+chunk = SurvivalScene.Child(scene.trees.transform, "TreeChunk_1_0");
+Console.WriteLine($"Walked back: TreeChunk_1_0 rebuilt with {chunk.childCount} trees, {felledName} among them: {SurvivalScene.Child(chunk, felledName) != null}");
 
 Console.WriteLine();
 Console.WriteLine("== UI tweens ==");

@@ -214,6 +214,9 @@ public class SurvivalScene
         Host.RunFrames(1);
     }
 
+    // The child of that name, or null.
+    public static Transform Child(Transform parent, string name) => Enumerable.Range(0, parent.childCount).Select(parent.GetChild).FirstOrDefault(t => t.name == name);
+
     // The building pieces in the scene, oldest first.
     public static BoxCollider[] Pieces() => UnityEngine.Object.FindObjectsOfType<BoxCollider>().Where(c => c.gameObject.layer == BuildingsLayer).ToArray();
 

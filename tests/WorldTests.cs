@@ -2,6 +2,7 @@ using System.Linq;
 using Survival;
 using UnityEngine;
 using Xunit;
+using static SurvivalScene;
 
 public class WorldTests
 {
@@ -18,8 +19,6 @@ public class WorldTests
         Host.RunFrames(1);
         Assert.Equal(0f, scene.level.dayTimer);
     }
-
-    Transform Child(Transform parent, string name) => Enumerable.Range(0, parent.childCount).Select(parent.GetChild).FirstOrDefault(t => t.name == name);
 
     [Fact]
     public void TreesAreStreamedNearAndFarAroundThePlayerAndFelledOnesStayGone()

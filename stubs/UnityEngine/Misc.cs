@@ -13,12 +13,7 @@ namespace UnityEngine
         {
             get
             {
-                foreach (GameObject go in Host.sceneObjects)
-                {
-                    if (go.destroyed || !go.activeInHierarchy || go.tag != "MainCamera") continue;
-                    Camera camera = go.GetComponent<Camera>();
-                    if (camera != null) return camera;
-                }
+                foreach (Camera camera in FindObjectsOfType<Camera>()) if (camera.gameObject.tag == "MainCamera") return camera;
                 return null;
             }
         }

@@ -11,8 +11,8 @@ namespace UnityEngine
     {
         string objectName;
         public virtual string name { get => objectName; set => objectName = value; }
-        internal bool released;
-        internal virtual bool Alive => !released;
+        internal bool destroyed;
+        internal virtual bool Alive => !destroyed;
 
         // As in Unity, a destroyed object compares equal to null.
         public static bool operator ==(Object a, Object b)
@@ -27,7 +27,7 @@ namespace UnityEngine
         public static void Destroy(Object obj)
         {
             if (obj is GameObject go) Host.pendingDestroy.Add(go);
-            else obj.released = true;
+            else obj.destroyed = true;
         }
 
         // The components of type T on the active objects of the scene.
@@ -118,7 +118,7 @@ namespace UnityEngine
     public class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        internal bool active = true, destroyed, inScene;
+        internal bool active = true, inScene;
         public Transform transform { get; private set; }
         public string tag = "Untagged";
         public int layer;
@@ -137,7 +137,6 @@ namespace UnityEngine
             foreach (Type type in components) if (!typeof(Transform).IsAssignableFrom(type)) AddComponent(type);
         }
 
-        internal override bool Alive => !destroyed;
         public bool activeSelf => active;
         public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

@@ -30,11 +30,7 @@ namespace UnityEngine
     {
         static IEnumerable<BoxCollider> Colliders(int layerMask)
         {
-            foreach (GameObject go in Host.sceneObjects)
-            {
-                if (go.destroyed || !go.activeInHierarchy || (layerMask & (1 << go.layer)) == 0) continue;
-                foreach (Component c in go.components) if (c is BoxCollider box) yield return box;
-            }
+            foreach (BoxCollider box in Object.FindObjectsOfType<BoxCollider>()) if ((layerMask & (1 << box.gameObject.layer)) != 0) yield return box;
         }
 
         // The nearest hit; as in Unity, a collider that holds the ray's origin is not hit.
