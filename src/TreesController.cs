@@ -225,13 +225,13 @@ public class TreesController : MonoBehaviour
                                     foreach (TreePRMS value in chunks[ii + i, jj + j].treesValues)
                                     {
                                         if (value.removed) continue;
-                                        GameObject treeInstance = (GameObject)Instantiate(treePref, value.position, value.rotation);
+                                        GameObject treeInstance = Instantiate(treePref, value.position, value.rotation);
                                         treeInstance.name = "Tree_" + value.id;
                                         treeInstance.transform.parent = chunks[ii + i, jj + j].parent;
                                     }
                                     foreach (StonesPRMS value in chunks[ii + i, jj + j].stonesValues)
                                     {
-                                        GameObject stoneInstance = (GameObject)Instantiate(stonePref, value.position, value.rotation);
+                                        GameObject stoneInstance = Instantiate(stonePref, value.position, value.rotation);
                                         stoneInstance.name = "Stone_" + value.id;
                                         stoneInstance.transform.parent = chunks[ii + i, jj + j].stonesParent;
                                     }

@@ -240,7 +240,7 @@ namespace Survival
 		
 		public Animal CreateAnAnimal(AnimalData data, Vector3 pos)
 		{
-			GameObject goObject = (GameObject)Instantiate(data.animalPrefab, pos, Quaternion.identity);
+			GameObject goObject = Instantiate(data.animalPrefab, pos, Quaternion.identity);
 			Animal goAnimal = goObject.GetComponent<Animal>();
 			
 			return goAnimal;

@@ -166,32 +166,25 @@ namespace Survival
 			switch(type)
 			{
 			case Buildings.BuildingType.Bonfire:
-				GameObject resobj_bonfire = Resources.Load("Buildings/Highlighted/Bonfire") as GameObject;
-				res = (GameObject)Instantiate(resobj_bonfire);
+				res = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Bonfire"));
 				break;
 			case Buildings.BuildingType.Floor:
-				GameObject resobj_floor = Resources.Load("Buildings/Highlighted/Floor") as GameObject;
-				res = (GameObject)Instantiate(resobj_floor);
+				res = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Floor"));
 				break;
 			case Buildings.BuildingType.Wall:
-				GameObject resobj_wall = Resources.Load("Buildings/Highlighted/Wall") as GameObject;
-				res = (GameObject)Instantiate(resobj_wall);
+				res = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Wall"));
 				break;
 			case Buildings.BuildingType.Window:
-				GameObject resobj_window = Resources.Load("Buildings/Highlighted/Window") as GameObject;
-				res = (GameObject)Instantiate(resobj_window);
+				res = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Window"));
 				break;
 			case Buildings.BuildingType.Door:
-				GameObject resobj_door = Resources.Load("Buildings/Highlighted/Door") as GameObject;
-				res = (GameObject)Instantiate(resobj_door);
+				res = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Door"));
 				break;
 			case Buildings.BuildingType.Roof:
-				GameObject resobj_roof = Resources.Load("Buildings/Highlighted/Roof") as GameObject;
-				res = (GameObject)Instantiate(resobj_roof);
+				res = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Roof"));
 				break;
 			case Buildings.BuildingType.Pumpkin:
-				GameObject resobj_garden = Resources.Load("Buildings/Highlighted/Garden") as GameObject;
-				res = (GameObject)Instantiate(resobj_garden);
+				res = Instantiate(Resources.Load<GameObject>("Buildings/Highlighted/Garden"));
 				break;
 			}
 			// The highlighted prefab must carry a TempBuildingItem; a type without a case here
@@ -228,7 +221,7 @@ namespace Survival
 				switch(buildingType)
 				{
 				case Buildings.BuildingType.Bonfire:
-					currentbuilding = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Bonfire"), item.transform.position, item.transform.rotation);
+					currentbuilding = Instantiate(Resources.Load<GameObject>("Buildings/Bonfire"), item.transform.position, item.transform.rotation);
 					itemtype = Items.ItemType.Bonfire;
 					Bonfire bonfire = currentbuilding.GetComponent<Bonfire>();
 					// A new bonfire starts with its full lifeTime on the timer.
@@ -236,32 +229,32 @@ namespace Survival
 					bonfires.Add(currentbuilding.transform);
 					break;
 				case Buildings.BuildingType.Floor:
-					currentbuilding = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Floor"), item.transform.position, item.transform.rotation);
+					currentbuilding = Instantiate(Resources.Load<GameObject>("Buildings/Floor"), item.transform.position, item.transform.rotation);
 					itemtype = Items.ItemType.Floor;
 					floors.Add(currentbuilding.transform);
 					break;
 				case Buildings.BuildingType.Wall:
-					currentbuilding = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Wall"), item.transform.position, item.transform.rotation);
+					currentbuilding = Instantiate(Resources.Load<GameObject>("Buildings/Wall"), item.transform.position, item.transform.rotation);
 					itemtype = Items.ItemType.Wall;
 					walls.Add(currentbuilding.transform);
 					break;
 				case Buildings.BuildingType.Window:
-					currentbuilding = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Window"), item.transform.position, item.transform.rotation);
+					currentbuilding = Instantiate(Resources.Load<GameObject>("Buildings/Window"), item.transform.position, item.transform.rotation);
 					itemtype = Items.ItemType.Window;
 					windows.Add(currentbuilding.transform);
 					break;
 				case Buildings.BuildingType.Door:
-					currentbuilding = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Door"), item.transform.position, item.transform.rotation);
+					currentbuilding = Instantiate(Resources.Load<GameObject>("Buildings/Door"), item.transform.position, item.transform.rotation);
 					itemtype = Items.ItemType.Door;
 					doors.Add(currentbuilding.transform);
 					break;
 				case Buildings.BuildingType.Roof:
-					currentbuilding = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Roof"), item.transform.position, item.transform.rotation);
+					currentbuilding = Instantiate(Resources.Load<GameObject>("Buildings/Roof"), item.transform.position, item.transform.rotation);
 					itemtype = Items.ItemType.Roof;
 					roofs.Add(currentbuilding.transform);
 					break;
 				case Buildings.BuildingType.Pumpkin:
-					currentbuilding = (GameObject)Instantiate(Resources.Load<GameObject>("Buildings/Garden"), item.transform.position, item.transform.rotation);
+					currentbuilding = Instantiate(Resources.Load<GameObject>("Buildings/Garden"), item.transform.position, item.transform.rotation);
 					itemtype = Items.ItemType.PumpkinGarden;
 					// Garden is added at runtime rather than taken from the prefab, so the
 					// component is always present after building.

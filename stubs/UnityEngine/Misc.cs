@@ -54,7 +54,6 @@ namespace UnityEngine
 
     public static class Resources
     {
-        public static Object Load(string path) => Host.Load(path);
         public static T Load<T>(string path) where T : Object => Host.Load(path) as T;
     }
 
