@@ -9,7 +9,7 @@ public class TreesController : MonoBehaviour
 {
     public static TreesController Instance;
     [HideInInspector] public TreesChunk[,] chunks;
-    private TreesChunk[,] treesChunkGroop;
+    private TreesChunk[,] treesChunkGroups;
     public GameObject treePref;
     public GameObject treeFarPref;
     public GameObject stonePref;
@@ -20,7 +20,7 @@ public class TreesController : MonoBehaviour
         // 14x16 small chunks of 256 units each; the group grid below is half as large in each
         // axis, so one group covers 2x2 small chunks.
         chunks = new TreesChunk[14, 16];
-        treesChunkGroop = new TreesChunk[7, 8];
+        treesChunkGroups = new TreesChunk[7, 8];
         // Children are collected before the loop destroys any of them, so the child indices stay
         // stable while reading.
         Transform[] allTrees = new Transform[transform.childCount];
@@ -40,10 +40,10 @@ public class TreesController : MonoBehaviour
             int z2 = z / 2;
             // A group exists only if at least one tree falls inside it; Check skips null groups
             // entirely.
-            if (treesChunkGroop[x2, z2] == null)
+            if (treesChunkGroups[x2, z2] == null)
             {
-                treesChunkGroop[x2, z2] = new TreesChunk();
-                treesChunkGroop[x2, z2].state = TreesChunk.TreesChunkState.None;
+                treesChunkGroups[x2, z2] = new TreesChunk();
+                treesChunkGroups[x2, z2].state = TreesChunk.TreesChunkState.None;
             }
             if (chunks[x, z] == null)
             {
@@ -96,7 +96,7 @@ public class TreesController : MonoBehaviour
     {
     }
     /// <summary>
-    /// Rebuilds the chunks around newPos: group chunks in nearMidle get per-chunk handling, and all
+    /// Rebuilds the chunks around newPos: group chunks in nearMiddle get per-chunk handling, and all
     /// others get a single combined far mesh. Returns the small-chunk index of newPos; callers can
     /// compare it to decide when to call again.
     /// </summary>
@@ -110,24 +110,24 @@ public class TreesController : MonoBehaviour
         float _zz = -newPos.z / 256f;
         int xx = Mathf.Clamp(Mathf.FloorToInt(_xx), 0, 13);
         int zz = Mathf.Clamp(Mathf.FloorToInt(_zz), 0, 15);
-        int[,] nearMidle = new int[4, 2];
+        int[,] nearMiddle = new int[4, 2];
         int[,] nearFar = new int[9, 2];
         // Doubling the group index gives its first small chunk, so xx > _x2 means the player is in
         // the group's second half.
         int _x2 = x << 1;
         int _z2 = z << 1;
-        nearMidle[2, 0] = x;
-        nearMidle[0, 0] = nearMidle[2, 0];
-        // The four nearMidle entries are the player's group, the group next to it on the side the
+        nearMiddle[2, 0] = x;
+        nearMiddle[0, 0] = nearMiddle[2, 0];
+        // The four nearMiddle entries are the player's group, the group next to it on the side the
         // player leans toward in x, the one on the side in z, and the diagonal. Example: xx = 5
         // gives x = 2 and _x2 = 4, so the neighbour is group 3. Values may fall outside 0..6; such
         // entries simply never match.
-        nearMidle[1, 0] = xx > _x2 ? x + 1 : x - 1;
-        nearMidle[3, 0] = nearMidle[1, 0];
-        nearMidle[1, 1] = z;
-        nearMidle[0, 1] = nearMidle[1, 1];
-        nearMidle[2, 1] = zz > _z2 ? z + 1 : z - 1;
-        nearMidle[3, 1] = nearMidle[2, 1];
+        nearMiddle[1, 0] = xx > _x2 ? x + 1 : x - 1;
+        nearMiddle[3, 0] = nearMiddle[1, 0];
+        nearMiddle[1, 1] = z;
+        nearMiddle[0, 1] = nearMiddle[1, 1];
+        nearMiddle[2, 1] = zz > _z2 ? z + 1 : z - 1;
+        nearMiddle[3, 1] = nearMiddle[2, 1];
         for (int i = 0; i < 3; i++)
         {
             for (int j = 0; j < 3; j++)
@@ -142,13 +142,13 @@ public class TreesController : MonoBehaviour
         {
             for (int _j = 0; _j < 8; _j++)
             {
-                if (treesChunkGroop[_i, _j] == null) continue;
+                if (treesChunkGroups[_i, _j] == null) continue;
                 int ii = _i << 1;
                 int jj = _j << 1;
                 bool near = false;
                 for (int i = 0; i < 4; i++) //около
                 {
-                    if (nearMidle[i, 0] == _i && nearMidle[i, 1] == _j)
+                    if (nearMiddle[i, 0] == _i && nearMiddle[i, 1] == _j)
                     {
                         near = true;
                         break;
@@ -158,7 +158,7 @@ public class TreesController : MonoBehaviour
                 {
                     // On first entering the Near state, every object of the group is torn down so
                     // that nothing left from the previous state survives.
-                    if (treesChunkGroop[_i, _j].state != TreesChunk.TreesChunkState.Near)
+                    if (treesChunkGroups[_i, _j].state != TreesChunk.TreesChunkState.Near)
                     {
                         for (int i = 0; i < 2; i++)
                         {
@@ -178,16 +178,16 @@ public class TreesController : MonoBehaviour
                                 }
                             }
                         }
-                        if (treesChunkGroop[_i, _j].parent != null)
+                        if (treesChunkGroups[_i, _j].parent != null)
                         {
-                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
-                            Destroy(treesChunkGroop[_i, _j].parent.gameObject);
+                            Destroy(treesChunkGroups[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
+                            Destroy(treesChunkGroups[_i, _j].parent.gameObject);
                         }
-                        treesChunkGroop[_i, _j].state = TreesChunk.TreesChunkState.Near;
+                        treesChunkGroups[_i, _j].state = TreesChunk.TreesChunkState.Near;
                     }
-                    // xxx counts the trees in this group's small chunks outside the 3x3 ring;
+                    // treesCount counts the trees in this group's small chunks outside the 3x3 ring;
                     // those trees get merged into one mesh.
-                    int xxx = 0;
+                    int treesCount = 0;
                     bool[,] fars = new bool[2, 2];
                     for (int i = 0; i < 2; i++)
                     {
@@ -243,7 +243,7 @@ public class TreesController : MonoBehaviour
                                 fars[i, j] = true;
                                 // Removed trees are counted too; their slot in the combine array
                                 // gets a null mesh.
-                                xxx += chunks[ii + i, jj + j].treesValues.Count;
+                                treesCount += chunks[ii + i, jj + j].treesValues.Count;
                                 if (chunks[ii + i, jj + j].parent != null)
                                 {
                                     Destroy(chunks[ii + i, jj + j].parent.gameObject);
@@ -256,24 +256,24 @@ public class TreesController : MonoBehaviour
                             }
                         }
                     }
-                    if (xxx > 0)
+                    if (treesCount > 0)
                     {
                         // The group mesh is rebuilt on every call while the group stays near,
                         // because the ring of near chunks moves with the player.
-                        if (treesChunkGroop[_i, _j].parent != null)
+                        if (treesChunkGroups[_i, _j].parent != null)
                         {
-                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
-                            Destroy(treesChunkGroop[_i, _j].parent.gameObject);
+                            Destroy(treesChunkGroups[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
+                            Destroy(treesChunkGroups[_i, _j].parent.gameObject);
                         }
-                        treesChunkGroop[_i, _j].parent = new GameObject("TreeChunkGroup_" + _i + "_" + _j).transform;
-                        treesChunkGroop[_i, _j].parent.parent = transform;
+                        treesChunkGroups[_i, _j].parent = new GameObject("TreeChunkGroup_" + _i + "_" + _j).transform;
+                        treesChunkGroups[_i, _j].parent.parent = transform;
                         // The far prefab is instantiated only to read its mesh and material, and
                         // is destroyed once the combine is done.
                         GameObject tree = GameObject.Instantiate(treeFarPref);
-                        CombineInstance[] combine = new CombineInstance[xxx];
+                        CombineInstance[] combine = new CombineInstance[treesCount];
                         Material material = tree.GetComponent<MeshRenderer>().sharedMaterial;
                         Mesh mesh = tree.GetComponent<MeshFilter>().sharedMesh;
-                        int xx2 = 0;
+                        int combineIndex = 0;
                         for (int i = 0; i < 2; i++)
                         {
                             for (int j = 0; j < 2; j++)
@@ -284,32 +284,32 @@ public class TreesController : MonoBehaviour
                                     {
                                         // A null mesh keeps the array length equal to the count
                                         // from above while contributing no geometry.
-                                        combine[xx2].mesh = value.removed ? null : mesh;
-                                        combine[xx2].transform = value.locToWorldMatrix;
-                                        xx2++;
+                                        combine[combineIndex].mesh = value.removed ? null : mesh;
+                                        combine[combineIndex].transform = value.locToWorldMatrix;
+                                        combineIndex++;
                                     }
                                     chunks[ii + i, jj + j].state = TreesChunk.TreesChunkState.Middle;
                                 }
                             }
                         }
-                        MeshFilter filter = treesChunkGroop[_i, _j].parent.gameObject.AddComponent<MeshFilter>();
+                        MeshFilter filter = treesChunkGroups[_i, _j].parent.gameObject.AddComponent<MeshFilter>();
                         filter.mesh = new Mesh();
                         // CombineMeshes uses 16-bit indices by default, so a group whose trees
                         // exceed 65535 vertices in total cannot be combined.
                         filter.sharedMesh.CombineMeshes(combine);
-                        MeshRenderer meshRenderer = treesChunkGroop[_i, _j].parent.gameObject.AddComponent<MeshRenderer>();
+                        MeshRenderer meshRenderer = treesChunkGroups[_i, _j].parent.gameObject.AddComponent<MeshRenderer>();
                         meshRenderer.receiveShadows = false;
                         meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                         meshRenderer.material = material;
                         Destroy(tree);
-                        treesChunkGroop[_i, _j].state = TreesChunk.TreesChunkState.Near;
+                        treesChunkGroups[_i, _j].state = TreesChunk.TreesChunkState.Near;
                     }
                     else
                     {
-                        if (treesChunkGroop[_i, _j].parent != null)
+                        if (treesChunkGroups[_i, _j].parent != null)
                         {
-                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
-                            Destroy(treesChunkGroop[_i, _j].parent.gameObject);
+                            Destroy(treesChunkGroups[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
+                            Destroy(treesChunkGroups[_i, _j].parent.gameObject);
                         }
                     }
                 }
@@ -317,16 +317,16 @@ public class TreesController : MonoBehaviour
                 {
                     // Far groups are rebuilt only when the state changes, so a tree felled
                     // afterward stays in the far mesh until the group is rebuilt.
-                    if (treesChunkGroop[_i, _j].state != TreesChunk.TreesChunkState.Far)
+                    if (treesChunkGroups[_i, _j].state != TreesChunk.TreesChunkState.Far)
                     {
-                        int xx2 = 0;
+                        int treesCount = 0;
                         for (int i = 0; i < 2; i++)
                         {
                             for (int j = 0; j < 2; j++)
                             {
                                 if (chunks[ii + i, jj + j] != null)
                                 {
-                                    xx2 += chunks[ii + i, jj + j].treesValues.Count;
+                                    treesCount += chunks[ii + i, jj + j].treesValues.Count;
                                     if (chunks[ii + i, jj + j].parent != null)
                                     {
                                         Destroy(chunks[ii + i, jj + j].parent.gameObject);
@@ -339,18 +339,18 @@ public class TreesController : MonoBehaviour
                                 }
                             }
                         }
-                        if (treesChunkGroop[_i, _j].parent != null)
+                        if (treesChunkGroups[_i, _j].parent != null)
                         {
-                            Destroy(treesChunkGroop[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
-                            Destroy(treesChunkGroop[_i, _j].parent.gameObject);
+                            Destroy(treesChunkGroups[_i, _j].parent.GetComponent<MeshFilter>().sharedMesh);
+                            Destroy(treesChunkGroups[_i, _j].parent.gameObject);
                         }
-                        treesChunkGroop[_i, _j].parent = new GameObject("TreeChunkGroup_" + _i + "_" + _j).transform;
-                        treesChunkGroop[_i, _j].parent.parent = transform;
+                        treesChunkGroups[_i, _j].parent = new GameObject("TreeChunkGroup_" + _i + "_" + _j).transform;
+                        treesChunkGroups[_i, _j].parent.parent = transform;
                         GameObject tree = GameObject.Instantiate(treeFarPref);
-                        CombineInstance[] combine = new CombineInstance[xx2];
+                        CombineInstance[] combine = new CombineInstance[treesCount];
                         Material material = tree.GetComponent<MeshRenderer>().sharedMaterial;
                         Mesh mesh = tree.GetComponent<MeshFilter>().sharedMesh;
-                        int xxx = 0;
+                        int combineIndex = 0;
                         for (int i = 0; i < 2; i++)
                         {
                             for (int j = 0; j < 2; j++)
@@ -359,22 +359,22 @@ public class TreesController : MonoBehaviour
                                 {
                                     foreach (TreePRMS value in chunks[ii + i, jj + j].treesValues)
                                     {
-                                        combine[xxx].mesh = value.removed ? null : mesh;
-                                        combine[xxx].transform = value.locToWorldMatrix;
-                                        xxx++;
+                                        combine[combineIndex].mesh = value.removed ? null : mesh;
+                                        combine[combineIndex].transform = value.locToWorldMatrix;
+                                        combineIndex++;
                                     }
                                 }
                             }
                         }
-                        MeshFilter filter = treesChunkGroop[_i, _j].parent.gameObject.AddComponent<MeshFilter>();
+                        MeshFilter filter = treesChunkGroups[_i, _j].parent.gameObject.AddComponent<MeshFilter>();
                         filter.mesh = new Mesh();
                         filter.sharedMesh.CombineMeshes(combine);
-                        MeshRenderer meshRenderer = treesChunkGroop[_i, _j].parent.gameObject.AddComponent<MeshRenderer>();
+                        MeshRenderer meshRenderer = treesChunkGroups[_i, _j].parent.gameObject.AddComponent<MeshRenderer>();
                         meshRenderer.receiveShadows = false;
                         meshRenderer.shadowCastingMode = UnityEngine.Rendering.ShadowCastingMode.Off;
                         meshRenderer.material = material;
                         Destroy(tree);
-                        treesChunkGroop[_i, _j].state = TreesChunk.TreesChunkState.Far;
+                        treesChunkGroups[_i, _j].state = TreesChunk.TreesChunkState.Far;
                     }
                 }
             }
