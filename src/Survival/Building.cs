@@ -73,7 +73,7 @@ namespace Survival
 		{
 			if (Game.Instance.state == Game.GameState.Building)
 			{	
-				bool ChechPointer = false;
+				bool pointerHit = false;
 				RaycastHit hit = new RaycastHit();
 
 				if (Input.touchCount > 0)
@@ -93,16 +93,16 @@ namespace Survival
 
 						// Rays longer than 10 units hit nothing, and then the preview and isOK
 						// keep their last state.
-						ChechPointer = Physics.Raycast(ray, out hit, 10f, layerMask);
+						pointerHit = Physics.Raycast(ray, out hit, 10f, layerMask);
 					}
 				}
 				
-				if (ChechPointer)
+				if (pointerHit)
 				{
 					switch(buildingType)
 					{
 					case Buildings.BuildingType.Bonfire:
-						isOK = BuilgingBonfire(hit);
+						isOK = BuildingBonfire(hit);
 						ResetButtonAndItem(isOK);
 						break;
 					case Buildings.BuildingType.Floor:
@@ -280,7 +280,7 @@ namespace Survival
 		}
 		
 		
-		private bool BuilgingBonfire(RaycastHit hit)
+		private bool BuildingBonfire(RaycastHit hit)
 		{
 			bool res = false;
 			float angle = Vector3.Angle(hit.normal, Vector3.up);
